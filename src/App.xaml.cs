@@ -123,6 +123,7 @@ public partial class App : Application
         services.AddTransient<NotaBayarPinjamanService>();
         services.AddTransient<PinjamanPrintService>();
         services.AddTransient<PengambilanJaminanService>();
+        services.AddTransient<DataUsahaService>();
         // These two are singletons, unlike the surrounding services, so their state is shared by
         // every consumer.
         services.AddSingleton<UserService>();
@@ -236,7 +237,7 @@ public partial class App : Application
 
             // Only an Expired result forces activation. Every other result goes straight on to the
             // main window.
-            if (lisensiResult is Lanlanex.WPF.Services.Expired)
+            if (lisensiResult is Lanlanex.WPF.Data.Repositories.Expired)
             {
                 var actWindow = Services.GetRequiredService<ActivationWindow>();
                 var dialogResult = actWindow.ShowDialog();

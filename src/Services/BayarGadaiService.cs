@@ -46,7 +46,7 @@ public class BayarGadaiService(GadaiDao gadaiDao, PembayaranDao pembayaranDao, T
             IdGadai = idGadai,
             JumlahBayar = jumlahBayar,
             Denda = denda,
-            Status = isLunas ? PembayaranStatus.LUNAS : PembayaranStatus.SEWA,
+            Status = isLunas ? PembayaranStatus.LUNAS : PembayaranStatus.SEBAGIAN,
             MetodeBayar = metodeBayar,
             TglBayar = now
         });

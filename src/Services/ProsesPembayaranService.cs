@@ -55,7 +55,7 @@ namespace Lanlanex.WPF.Services
             if (sisa < 0) sisa = 0;
 
             var isLunas = jumlahBayar >= sisa;
-            var status = isLunas ? PembayaranStatus.LUNAS : PembayaranStatus.BELUM_LUNAS;
+            var status = isLunas ? PembayaranStatus.LUNAS : PembayaranStatus.SEBAGIAN;
 
             var pembayaran = new Pembayaran
             {

@@ -121,7 +121,7 @@ namespace Lanlanex.WPF.ViewModels
             if (p == null) return;
 
             // A paid-off loan stops here, before the schedule, fine and history are loaded.
-            if (p.Status == StatusPinjaman.LUNAS)
+            if (p.Status == Models.Enums.StatusPinjaman.LUNAS)
             {
                 HasilMessage = "⚠️ Pinjaman ini sudah lunas.";
                 NomorPinjaman = p.NomorPinjaman;
@@ -304,7 +304,7 @@ namespace Lanlanex.WPF.ViewModels
                 if (p == null)
                     throw new System.InvalidOperationException("Pinjaman tidak ditemukan");
 
-                if (p.Status == StatusPinjaman.LUNAS)
+                if (p.Status == Models.Enums.StatusPinjaman.LUNAS)
                     throw new System.InvalidOperationException("Pinjaman sudah lunas — tidak bisa dibayar lagi");
 
                 // The installment number is read again from storage at save time, not taken from

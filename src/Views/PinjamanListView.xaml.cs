@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Microsoft.Extensions.DependencyInjection;
 using Lanlanex.WPF.Models;
 using Lanlanex.WPF.ViewModels;
-using Lanlanex.WPF.Views.Dialogs;
 
 namespace Lanlanex.WPF.Views;
 

@@ -1,0 +1,9 @@
+using Lanlanex.WPF.Data.Repositories;
+
+namespace Lanlanex.WPF.Services;
+
+// PLACEHOLDER: to be written.
+public class TambahBarangService
+{
+
+}

@@ -1,0 +1,12 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Lanlanex.WPF.Models;
+
+namespace Lanlanex.WPF.ViewModels;
+
+// PLACEHOLDER: to be written.
+public partial class NasabahFormViewModel : ObservableObject
+{
+    public Action? OnSaved { get; set; }
+    public void LoadForEdit(Nasabah n) { }
+}

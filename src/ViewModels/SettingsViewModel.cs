@@ -1,0 +1,12 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Lanlanex.WPF.Models;
+
+namespace Lanlanex.WPF.ViewModels;
+
+// PLACEHOLDER: to be written.
+public partial class SettingsViewModel : ObservableObject
+{
+    [ObservableProperty] private bool _isDarkMode;
+    public void Load() { }
+}
