@@ -43,6 +43,7 @@ public static class TestApp
         s.AddSingleton<NotificationService>();
 
         s.AddTransient<NotaService>();
+        s.AddTransient<NotaPrinter>();
         s.AddTransient<LaporanHtmlService>();
         s.AddTransient<BuatGadaiService>();
         s.AddTransient<BayarGadaiService>();
