@@ -19,8 +19,7 @@ public class PerpanjangGadaiService(GadaiDao gadaiDao, TransaksiDao transaksiDao
         if (gadai.Status != GadaiStatus.AKTIF) throw new InvalidOperationException("Hanya gadai AKTIF yang bisa diperpanjang");
 
         long now = dt.Now();
-        // Only the status is stored; the new due date and term are set on the returned object, not
-        // written through this DAO call.
+        // The status is stored here; the new due date and term are stored below, once computed.
         gadaiDao.UpdateStatus(idGadai, GadaiStatus.DIPERPANJANG);
         // Extension carries no charge, so the transaction amount is zero.
         transaksiDao.Insert(new Transaksi
@@ -37,6 +36,7 @@ public class PerpanjangGadaiService(GadaiDao gadaiDao, TransaksiDao transaksiDao
         // Each day adds 86,400,000 ms; the default 60 days adds 5,184,000,000.
         gadai.TglJatuhTempo += tambahanHari * (1000L * 60 * 60 * 24);
         gadai.JangkaWaktuHari += tambahanHari;
+        gadaiDao.UpdateJatuhTempo(idGadai, gadai.TglJatuhTempo, gadai.JangkaWaktuHari);
         return gadai;
     }
 }

@@ -66,15 +66,32 @@ public class GadaiDao
 
     /// <summary>
     /// Affects zero rows without error when the id does not exist; callers get no signal of a
-    /// missing loan.
+    /// missing loan. A LUNAS status also stores the current time as tglPelunasan; any other status
+    /// clears it.
     /// </summary>
     public void UpdateStatus(string id, GadaiStatus status)
     {
         using var conn = _context.CreateConnection();
         using var cmd = conn.CreateCommand();
-        cmd.CommandText = "UPDATE GadaiEntity SET status=@status WHERE id=@id";
+        cmd.CommandText = "UPDATE GadaiEntity SET status=@status, tglPelunasan=@tglPelunasan WHERE id=@id";
         cmd.Parameters.AddWithValue("@id", id);
         cmd.Parameters.AddWithValue("@status", status.ToString());
+        cmd.Parameters.AddWithValue("@tglPelunasan",
+            status == GadaiStatus.LUNAS ? DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() : System.DBNull.Value);
+        cmd.ExecuteNonQuery();
+    }
+
+    /// <summary>
+    /// Stores a new due date and term, as an extension sets them.
+    /// </summary>
+    public void UpdateJatuhTempo(string id, long tglJatuhTempo, int jangkaWaktuHari)
+    {
+        using var conn = _context.CreateConnection();
+        using var cmd = conn.CreateCommand();
+        cmd.CommandText = "UPDATE GadaiEntity SET tglJatuhTempo=@tglJatuhTempo, jangkaWaktuHari=@jangkaWaktuHari WHERE id=@id";
+        cmd.Parameters.AddWithValue("@id", id);
+        cmd.Parameters.AddWithValue("@tglJatuhTempo", tglJatuhTempo);
+        cmd.Parameters.AddWithValue("@jangkaWaktuHari", jangkaWaktuHari);
         cmd.ExecuteNonQuery();
     }
 
