@@ -13,7 +13,7 @@ public partial class GadaiFormViewModel : ObservableObject
 {
     private readonly BuatGadaiService _buatGadai;
     private readonly HitungBungaService _hitungBunga;
-    private readonly NotaService _notaService;
+    private readonly NotaPrinter _notaPrinter;
     private readonly NotificationService _notif;
     private Gadai? _gadaiBaru;
 
@@ -41,11 +41,11 @@ public partial class GadaiFormViewModel : ObservableObject
     [ObservableProperty] private bool _canCetak;
 
     public GadaiFormViewModel(BuatGadaiService buatGadai, HitungBungaService hitungBunga,
-        NotaService notaService, NotificationService notif)
+        NotaPrinter notaPrinter, NotificationService notif)
     {
         _buatGadai = buatGadai;
         _hitungBunga = hitungBunga;
-        _notaService = notaService;
+        _notaPrinter = notaPrinter;
         _notif = notif;
     }
 
@@ -101,6 +101,6 @@ public partial class GadaiFormViewModel : ObservableObject
         if (_gadaiBaru is not { } g) return;
         var nota = NotaHelper.CreateNotaGadai(g.NomorBon, NasabahNama, BarangNama, g.JumlahPinjaman,
             g.Bunga, g.BiayaAdmin, g.BiayaProvisi, g.TglGadai, g.TglJatuhTempo);
-        new NotaPrinter(_notaService).Print(nota);
+        _notaPrinter.Print(nota);
     }
 }

@@ -16,7 +16,7 @@ public partial class LelangListViewModel : ObservableObject
 {
     private readonly LelangDao _lelangDao;
     private readonly ProsesLelangService _prosesLelang;
-    private readonly NotaService _notaService;
+    private readonly NotaPrinter _notaPrinter;
     private readonly NotificationService _notif;
 
     public ObservableCollection<LelangWithDetails> DaftarLelang { get; } = new();
@@ -26,11 +26,11 @@ public partial class LelangListViewModel : ObservableObject
     [ObservableProperty] private bool _hasResult;
 
     public LelangListViewModel(LelangDao lelangDao, ProsesLelangService prosesLelang,
-        NotaService notaService, NotificationService notif)
+        NotaPrinter notaPrinter, NotificationService notif)
     {
         _lelangDao = lelangDao;
         _prosesLelang = prosesLelang;
-        _notaService = notaService;
+        _notaPrinter = notaPrinter;
         _notif = notif;
     }
 
@@ -75,6 +75,6 @@ public partial class LelangListViewModel : ObservableObject
     {
         if (SelectedLelang is not { Status: LelangStatus.TERLAKSANA } l) return;
         var nota = NotaHelper.CreateNotaLelang(l.NomorBon, l.NasabahNama, l.BarangNama, l.HargaLelang, l.TglLelang);
-        new NotaPrinter(_notaService).Print(nota);
+        _notaPrinter.Print(nota);
     }
 }

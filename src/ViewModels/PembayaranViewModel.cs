@@ -21,7 +21,7 @@ public partial class PembayaranViewModel : ObservableObject
     private readonly HitungBungaService _hitungBunga;
     private readonly HitungDendaService _hitungDenda;
     private readonly ProsesPembayaranService _prosesPembayaran;
-    private readonly NotaService _notaService;
+    private readonly NotaPrinter _notaPrinter;
     private readonly NotificationService _notif;
     private string? _loadedId;
     private ProsesPembayaranResult? _hasilLunas;
@@ -60,7 +60,7 @@ public partial class PembayaranViewModel : ObservableObject
         HitungBungaService hitungBunga,
         HitungDendaService hitungDenda,
         ProsesPembayaranService prosesPembayaran,
-        NotaService notaService,
+        NotaPrinter notaPrinter,
         NotificationService notif)
     {
         _gadaiDao = gadaiDao;
@@ -70,7 +70,7 @@ public partial class PembayaranViewModel : ObservableObject
         _hitungBunga = hitungBunga;
         _hitungDenda = hitungDenda;
         _prosesPembayaran = prosesPembayaran;
-        _notaService = notaService;
+        _notaPrinter = notaPrinter;
         _notif = notif;
     }
 
@@ -165,6 +165,6 @@ public partial class PembayaranViewModel : ObservableObject
         // The total is everything paid on the pawn, fines included.
         var nota = NotaHelper.CreateNotaPelunasan(NomorBon, NasabahNama, BarangNama, JumlahPinjaman,
             BungaPersen, _hasilLunas.Denda, SudahDibayar, _hasilLunas.Pembayaran.TglBayar);
-        new NotaPrinter(_notaService).Print(nota);
+        _notaPrinter.Print(nota);
     }
 }
