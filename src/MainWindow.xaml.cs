@@ -33,6 +33,17 @@ public partial class MainWindow : Window
 
         // The permission flags are read only once, here, so a later change in rights does not show
         // or hide these entries.
+        if (!PermissionHelper.CanAccessDashboard) NavDashboard.Visibility = Visibility.Collapsed;
+        if (!PermissionHelper.CanAccessNasabah) NavNasabah.Visibility = Visibility.Collapsed;
+        if (!PermissionHelper.CanAccessBarang) NavBarang.Visibility = Visibility.Collapsed;
+        if (!PermissionHelper.CanAccessGadai) NavGadai.Visibility = Visibility.Collapsed;
+        if (!PermissionHelper.CanAccessPinjaman) NavPinjaman.Visibility = Visibility.Collapsed;
+        if (!PermissionHelper.CanAccessPembayaran) NavPembayaran.Visibility = Visibility.Collapsed;
+        if (!PermissionHelper.CanAccessLelang) NavLelang.Visibility = Visibility.Collapsed;
+        if (!PermissionHelper.CanAccessTransaksi) NavTransaksi.Visibility = Visibility.Collapsed;
+        if (!PermissionHelper.CanAccessLaporan) NavLaporan.Visibility = Visibility.Collapsed;
+        if (!PermissionHelper.CanAccessSettings) NavSettings.Visibility = Visibility.Collapsed;
+
         if (!PermissionHelper.CanAccessUsers)
             NavUsers.Visibility = Visibility.Collapsed;
 

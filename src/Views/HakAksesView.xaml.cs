@@ -25,7 +25,12 @@ public partial class HakAksesView : Page
     private void OnBackToSettings(object sender, RoutedEventArgs e)
         => MainWindow.NavService.NavigateTo<SettingsView>();
 
-    private void OnFormClick(object sender, MouseButtonEventArgs e) { }
+    /// <summary>
+    /// Marked handled so a click inside a form card does not bubble to its overlay and cancel the
+    /// form.
+    /// </summary>
+    private void OnFormClick(object sender, MouseButtonEventArgs e) => e.Handled = true;
+
     /// <summary>
     /// Clicking the add overlay cancels the add form through the view model.
     /// </summary>
