@@ -92,9 +92,14 @@ public class GadaiDao
     {
         using var conn = _context.CreateConnection();
         using var cmd = conn.CreateCommand();
-        cmd.CommandText = GadaiColumns() + " WHERE g.idBarang=@idBarang ORDER BY g.tglGadai DESC";
+        // JoinColumns begins with GadaiColumns' fourteen columns, so MapGadai reads it as is; the
+        // customer's name follows at ordinal 14.
+        cmd.CommandText = "SELECT " + JoinColumns + JoinFrom + " WHERE g.idBarang=@idBarang ORDER BY g.tglGadai DESC";
         cmd.Parameters.AddWithValue("@idBarang", idBarang);
-        return ReadGadaiList(cmd);
+        using var r = cmd.ExecuteReader();
+        var list = new List<Gadai>();
+        while (r.Read()) { var g = MapGadai(r); g.NasabahNama = r.GetString(14); list.Add(g); }
+        return list;
     }
 
     public List<Gadai> GetByNasabah(string idNasabah)
