@@ -13,4 +13,5 @@ public class Transaksi
     public long Jumlah { get; set; }
     public string Keterangan { get; set; } = string.Empty;
     public long CreatedAt { get; set; }
+    public string CreatedAtDisplay => DateTimeOffset.FromUnixTimeMilliseconds(CreatedAt).LocalDateTime.ToString("dd/MM/yyyy HH:mm");
 }

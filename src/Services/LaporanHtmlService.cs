@@ -85,13 +85,12 @@ namespace Lanlanex.WPF.Services
         private static string Esc(string? s) =>
             s?.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;") ?? "";
 
-        public string GenerateTransaksiHarianHtml(List<Transaksi> transaksi, List<RingkasanTransaksi> ringkasan)
+        public string GenerateTransaksiHarianHtml(List<Transaksi> transaksi, List<RingkasanTransaksi> ringkasan, DateTime tanggal)
         {
             var sb = new StringBuilder();
             sb.Append(A4Header("LAPORAN TRANSAKSI HARIAN"));
-            // The period shown is today's date, not a date taken from the transaction list, so it
-            // is right only when the report is printed on the day it covers.
-            sb.Append("<div class='subtitle'>Periode: " + DateTime.Now.ToString("dd MMMM yyyy") + "</div>");
+            // The period shown is the day the report covers, as chosen by the caller.
+            sb.Append("<div class='subtitle'>Periode: " + tanggal.ToString("dd MMMM yyyy") + "</div>");
             sb.Append("<table>");
             sb.Append("<tr><th>No</th><th>Jenis</th><th>Keterangan</th><th>Jumlah (Rp)</th><th>Tanggal</th></tr>");
             int no = 0;

@@ -16,6 +16,20 @@ namespace Lanlanex.WPF.Views
             var vm = App.Services.GetRequiredService<LaporanViewModel>();
 
             DataContext = vm;
+
+            // Each report opens modally in the HTML viewer. The day's and month's totals are
+            // reloaded every time the page is shown.
+            vm.ShowHtml = (html, judul) =>
+                new HtmlViewerWindow(html, judul) { Owner = Application.Current.MainWindow }.ShowDialog();
+            Loaded += (_, _) => vm.LoadCommand.Execute(null);
+        }
+
+        private void OnPerNasabahClick(object sender, RoutedEventArgs e)
+        {
+            // Cancelling the picker shows no report.
+            var dialog = new NasabahPickerDialog { Owner = Window.GetWindow(this) };
+            if (dialog.ShowDialog() == true && dialog.SelectedNasabah != null)
+                ((LaporanViewModel)DataContext).LihatPerNasabahCommand.Execute(dialog.SelectedNasabah);
         }
 
         private void OnBackToDashboard(object sender, RoutedEventArgs e)
