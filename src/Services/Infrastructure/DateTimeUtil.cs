@@ -6,15 +6,15 @@ public class DateTimeUtil
 
     public long StartOfDay(long timestamp)
     {
-        var dt = DateTimeOffset.FromUnixTimeMilliseconds(timestamp);
-        var local = new DateTimeOffset(dt.Year, dt.Month, dt.Day, 0, 0, 0, TimeSpan.Zero);
+        var dt = DateTimeOffset.FromUnixTimeMilliseconds(timestamp).ToLocalTime();
+        var local = new DateTimeOffset(dt.Year, dt.Month, dt.Day, 0, 0, 0, dt.Offset);
         return local.ToUnixTimeMilliseconds();
     }
 
     public long EndOfDay(long timestamp)
     {
-        var dt = DateTimeOffset.FromUnixTimeMilliseconds(timestamp);
-        var local = new DateTimeOffset(dt.Year, dt.Month, dt.Day, 23, 59, 59, 999, TimeSpan.Zero);
+        var dt = DateTimeOffset.FromUnixTimeMilliseconds(timestamp).ToLocalTime();
+        var local = new DateTimeOffset(dt.Year, dt.Month, dt.Day, 23, 59, 59, 999, dt.Offset);
         return local.ToUnixTimeMilliseconds();
     }
 
