@@ -174,7 +174,10 @@ namespace Lanlanex.WPF.ViewModels
             // Hitung denda otomatis
             HitungDendaOtomatis(p);
 
-            // Hitung default JumlahDibayar = total tagihan
+            // Hitung default JumlahDibayar = total tagihan. The amount is cleared first: the
+            // AngsuranBunga hook above already filled it before the fine was known, and an earlier
+            // loan's amount would otherwise be kept.
+            JumlahDibayar = 0;
             Recalculate();
             PinjamanInfo = $"#{p.NomorPinjaman} — Rp {p.JumlahPinjaman:N0}";
             // This clears any earlier message, such as the paid-off warning, and HasResult with
@@ -328,13 +331,23 @@ namespace Lanlanex.WPF.ViewModels
                 };
 
                 _transaksiDao.Insert(transaksi);
+                MuatRiwayatAngsuran();
+
+                // The payment that clears the principal closes the loan, so later payments are
+                // refused and its collateral can be picked up.
+                if (sisaPokok <= 0)
+                {
+                    _pinjamanService.Lunas(_loadedId!);
+                    StatusPinjaman = "✅ Lunas";
+                }
 
                 HasilMessage = $"✅ Pembayaran angsuran #{angsuranBaru} berhasil!"
                     + $"{System.Environment.NewLine}Pokok: Rp {PokokDibayar:N0}"
                     + $"{System.Environment.NewLine}Bunga: Rp {AngsuranBunga:N0}"
                     + $"{System.Environment.NewLine}Denda: Rp {Denda:N0}"
                     + $"{System.Environment.NewLine}Total: Rp {JumlahDibayar:N0}"
-                    + $"{System.Environment.NewLine}ℹ️ Sisa pokok: Rp {sisaPokok:N0}";
+                    + $"{System.Environment.NewLine}ℹ️ Sisa pokok: Rp {sisaPokok:N0}"
+                    + (sisaPokok <= 0 ? $"{System.Environment.NewLine}✅ Pinjaman lunas" : "");
 
                 _notif.ShowSuccess("✅ Pembayaran pinjaman berhasil");
                 // Printing is allowed only after a successful payment.

@@ -45,7 +45,8 @@ public class BarangDao
         using var cmd = conn.CreateCommand();
         cmd.CommandText = """
             UPDATE BarangEntity SET nama=@nama, kategori=@kategori, deskripsi=@deskripsi,
-                hargaPasar=@hargaPasar, hargaTaksir=@hargaTaksir, kondisi=@kondisi, catatan=@catatan
+                hargaPasar=@hargaPasar, hargaTaksir=@hargaTaksir, kondisi=@kondisi, catatan=@catatan,
+                tglKeluar=@tglKeluar
             WHERE id=@id
             """;
         cmd.Parameters.AddWithValue("@id", model.Id);
@@ -56,6 +57,7 @@ public class BarangDao
         cmd.Parameters.AddWithValue("@hargaTaksir", model.NilaiTaksir.HargaTaksir);
         cmd.Parameters.AddWithValue("@kondisi", model.NilaiTaksir.Kondisi);
         cmd.Parameters.AddWithValue("@catatan", model.NilaiTaksir.Catatan);
+        cmd.Parameters.AddWithValue("@tglKeluar", model.TglKeluar);
         cmd.ExecuteNonQuery();
     }
 
@@ -89,7 +91,7 @@ public class BarangDao
     {
         using var conn = _context.CreateConnection();
         using var cmd = conn.CreateCommand();
-        cmd.CommandText = "SELECT id, nama, kategori, deskripsi, hargaPasar, hargaTaksir, kondisi, catatan FROM BarangEntity WHERE id=@id";
+        cmd.CommandText = "SELECT id, nama, kategori, deskripsi, hargaPasar, hargaTaksir, kondisi, catatan, tglKeluar FROM BarangEntity WHERE id=@id";
         cmd.Parameters.AddWithValue("@id", id);
         using var reader = cmd.ExecuteReader();
         return reader.Read() ? MapToModel(reader) : null;
@@ -99,7 +101,7 @@ public class BarangDao
     {
         using var conn = _context.CreateConnection();
         using var cmd = conn.CreateCommand();
-        cmd.CommandText = "SELECT id, nama, kategori, deskripsi, hargaPasar, hargaTaksir, kondisi, catatan FROM BarangEntity ORDER BY nama ASC";
+        cmd.CommandText = "SELECT id, nama, kategori, deskripsi, hargaPasar, hargaTaksir, kondisi, catatan, tglKeluar FROM BarangEntity ORDER BY nama ASC";
         using var reader = cmd.ExecuteReader();
         var list = new List<Barang>();
         while (reader.Read())
@@ -112,7 +114,7 @@ public class BarangDao
         using var conn = _context.CreateConnection();
         using var cmd = conn.CreateCommand();
         cmd.CommandText = """
-            SELECT id, nama, kategori, deskripsi, hargaPasar, hargaTaksir, kondisi, catatan
+            SELECT id, nama, kategori, deskripsi, hargaPasar, hargaTaksir, kondisi, catatan, tglKeluar
             FROM BarangEntity
             WHERE nama LIKE @q OR kategori LIKE @q
             ORDER BY nama ASC
@@ -143,6 +145,7 @@ public class BarangDao
             HargaTaksir = r.GetInt64(5),
             Kondisi = r.IsDBNull(6) ? string.Empty : r.GetString(6),
             Catatan = r.IsDBNull(7) ? string.Empty : r.GetString(7)
-        }
+        },
+        TglKeluar = r.GetInt64(8)
     };
 }

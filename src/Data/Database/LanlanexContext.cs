@@ -60,7 +60,8 @@ public class LanlanexContext
                 hargaPasar INTEGER NOT NULL,
                 hargaTaksir INTEGER NOT NULL,
                 kondisi TEXT,
-                catatan TEXT
+                catatan TEXT,
+                tglKeluar INTEGER NOT NULL DEFAULT 0
             );
 
             CREATE TABLE IF NOT EXISTS GadaiEntity (
@@ -221,6 +222,15 @@ public class LanlanexContext
             if (hasJenisBunga == 0)
             {
                 checkCmd.CommandText = "ALTER TABLE PinjamanEntity ADD COLUMN jenisBunga TEXT";
+                checkCmd.ExecuteNonQuery();
+            }
+
+            // Existing items get 0, meaning the collateral has not been picked up.
+            checkCmd.CommandText = "SELECT COUNT(*) FROM pragma_table_info('BarangEntity') WHERE name='tglKeluar'";
+            var hasTglKeluar = (long)(checkCmd.ExecuteScalar() ?? 0L);
+            if (hasTglKeluar == 0)
+            {
+                checkCmd.CommandText = "ALTER TABLE BarangEntity ADD COLUMN tglKeluar INTEGER NOT NULL DEFAULT 0";
                 checkCmd.ExecuteNonQuery();
             }
 
