@@ -123,7 +123,12 @@ public class LisensiTests : IDisposable
     private static readonly string _file = Path.Combine(
         Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "lanlanex", "license.json");
 
-    public LisensiTests() => File.Delete(_file);
+    public LisensiTests()
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(_file)!);
+        File.Delete(_file);
+    }
+
     public void Dispose() => File.Delete(_file);
 
     [Fact]
