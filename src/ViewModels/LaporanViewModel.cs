@@ -12,7 +12,7 @@ namespace Lanlanex.WPF.ViewModels;
 /// Laporan: total harian dan bulanan di layar, dan HTML tiap laporan dari LaporanHtmlService yang
 /// ditampilkan view lewat ShowHtml(html, judul). GenerateTagihanPinjamanHtml, GenerateLabaRugiHtml,
 /// GenerateArusKasHtml dan GenerateRekapBungaDendaHtml tidak dipakai: belum ada yang menghasilkan
-/// datanya. Hari dan bulan dihitung dalam UTC, seperti DateTimeUtil dan LaporanBulananService.
+/// datanya. Hari dihitung sebagai hari lokal, seperti DateTimeUtil; total bulanan dihitung LaporanBulananService dalam bulan UTC.
 /// </summary>
 public partial class LaporanViewModel : ObservableObject
 {
@@ -28,14 +28,14 @@ public partial class LaporanViewModel : ObservableObject
     private readonly LelangDao _lelangDao;
     private readonly DateTimeUtil _dt;
 
-    [ObservableProperty] private DateTime _tanggalHarian = DateTimeOffset.UtcNow.Date;
-    [ObservableProperty] private int _bulan = DateTimeOffset.UtcNow.Month;
-    [ObservableProperty] private int _tahun = DateTimeOffset.UtcNow.Year;
+    [ObservableProperty] private DateTime _tanggalHarian = DateTime.Today;
+    [ObservableProperty] private int _bulan = DateTime.Today.Month;
+    [ObservableProperty] private int _tahun = DateTime.Today.Year;
     [ObservableProperty] private LaporanHarianResult _harian = new();
     [ObservableProperty] private LaporanBulananResult _bulanan = new();
 
     public List<int> BulanList { get; } = Enumerable.Range(1, 12).ToList();
-    public List<int> TahunList { get; } = Enumerable.Range(DateTimeOffset.UtcNow.Year - 9, 10).ToList();
+    public List<int> TahunList { get; } = Enumerable.Range(DateTime.Today.Year - 9, 10).ToList();
 
     /// <summary>
     /// Diisi LaporanView: membuka HtmlViewerWindow dengan (html, judul).
@@ -130,8 +130,8 @@ public partial class LaporanViewModel : ObservableObject
     [RelayCommand] private void LihatLelang() => ShowHtml?.Invoke(GenerateLelangHtml(), "Laporan Lelang");
 
     /// <summary>
-    /// Tanggal kalender sebagai Unix ms tengah malam UTC, seperti DateTimeUtil.
+    /// Tanggal kalender sebagai Unix ms tengah malam waktu lokal, seperti DateTimeUtil.
     /// </summary>
     private static long KeMs(DateTime tgl) =>
-        new DateTimeOffset(tgl.Year, tgl.Month, tgl.Day, 0, 0, 0, TimeSpan.Zero).ToUnixTimeMilliseconds();
+        new DateTimeOffset(tgl.Date).ToUnixTimeMilliseconds();
 }

@@ -8,15 +8,15 @@ namespace Lanlanex.WPF.ViewModels;
 
 /// <summary>
 /// Buku transaksi gadai (TransaksiEntity) antara dua tanggal, dengan ringkasan per jenis. Batas hari
-/// diambil dari DateTimeUtil, yang menghitung hari dalam UTC; karena itu "hari ini" juga tanggal UTC.
+/// diambil dari DateTimeUtil (hari lokal); halaman dibuka pada hari ini.
 /// </summary>
 public partial class TransaksiViewModel : ObservableObject
 {
     private readonly LaporanTransaksiService _laporanTransaksi;
     private readonly DateTimeUtil _dt;
 
-    [ObservableProperty] private DateTime _tglMulai = DateTimeOffset.UtcNow.Date;
-    [ObservableProperty] private DateTime _tglAkhir = DateTimeOffset.UtcNow.Date;
+    [ObservableProperty] private DateTime _tglMulai = DateTime.Today;
+    [ObservableProperty] private DateTime _tglAkhir = DateTime.Today;
     [ObservableProperty] private List<Transaksi> _daftarTransaksi = new();
     [ObservableProperty] private List<RingkasanTransaksi> _ringkasan = new();
 
@@ -36,8 +36,8 @@ public partial class TransaksiViewModel : ObservableObject
     }
 
     /// <summary>
-    /// Tanggal kalender dari DatePicker sebagai Unix ms tengah malam UTC, seperti DateTimeUtil.
+    /// Tanggal kalender dari DatePicker sebagai Unix ms tengah malam waktu lokal, seperti DateTimeUtil.
     /// </summary>
     private static long KeMs(DateTime tgl) =>
-        new DateTimeOffset(tgl.Year, tgl.Month, tgl.Day, 0, 0, 0, TimeSpan.Zero).ToUnixTimeMilliseconds();
+        new DateTimeOffset(tgl.Date).ToUnixTimeMilliseconds();
 }
