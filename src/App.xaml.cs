@@ -1,5 +1,6 @@
 using System.IO;
 using System.Windows;
+using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
 using Lanlanex.WPF.Data.Database;
 using Lanlanex.WPF.Data.DAO;
@@ -314,6 +315,8 @@ public partial class App : Application
             // A file holding "-" or only whitespace turns the backup off.
             if (string.IsNullOrWhiteSpace(backupPath) || backupPath == "-") return;
             Directory.CreateDirectory(Path.GetDirectoryName(backupPath)!);
+            // Pooled connections keep the WAL open; releasing them checkpoints it into the file.
+            SqliteConnection.ClearAllPools();
             // Overwriting means only the latest copy is kept at the backup path.
             File.Copy(dbPath, backupPath, overwrite: true); // silent, tidak ada dialog
         }

@@ -2,6 +2,7 @@ using Lanlanex.WPF.Data.DAO;
 using Lanlanex.WPF.Data.Repositories;
 using Lanlanex.WPF.Services;
 using Lanlanex.WPF.Services.Infrastructure;
+using Lanlanex.WPF.Services.Infrastructure.Licensing;
 using Lanlanex.WPF.ViewModels;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -147,11 +148,17 @@ public class LisensiTests : IDisposable
         var now = sp.GetRequiredService<DateTimeUtil>().Now();
         var cek = sp.GetRequiredService<CekLisensiService>();
 
-        dao.InitTrial("MESIN-UJI", now + 5 * 86_400_000L + 3_600_000L);
+        var mesin = sp.GetRequiredService<VolumeSerialReader>().GetMotherboardSerial() ?? "";
+
+        dao.InitTrial(mesin, now + 5 * 86_400_000L + 3_600_000L);
         Assert.Equal(new Trial(5), cek.Execute());
 
         dao.HapusAktivasi();
-        dao.InitTrial("MESIN-UJI", now - 1000);
+        dao.InitTrial(mesin, now - 1000);
+        Assert.IsType<Expired>(cek.Execute());
+
+        // A signed full licence of another machine, copied here, is expired too.
+        dao.Simpan("ANOTHER-MACHINE-0001", "BUKAN-KEY", now + 200 * 86_400_000L);
         Assert.IsType<Expired>(cek.Execute());
 
         // A file that does not verify is expired and is not replaced by a new trial.

@@ -117,6 +117,7 @@ public class DashboardLaporanTests
 
         var aktif = vm.GenerateGadaiAktifHtml();
         Assert.Contains("BN-JT", aktif);
+        Assert.Contains("0.10%", aktif); // Bunga 0.1 % per hari, stored as a percent
         Assert.DoesNotContain(d.Lunas.NomorBon, aktif);
 
         vm.TanggalHarian = vm.TanggalHarian.AddDays(-1); // the totals follow the chosen day

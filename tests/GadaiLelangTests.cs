@@ -131,6 +131,8 @@ public class GadaiLelangTests
         var baris = Assert.Single(vm.RiwayatPembayaran);
         Assert.Equal((400_000L, "SEBAGIAN", "TRANSFER"), (baris.JumlahBayar, baris.Status, baris.Metode));
         Assert.False(vm.CanCetak);
+        var riwayat = Assert.Single(dao.GetRiwayatNasabah(g.IdNasabah));
+        Assert.Equal((400_000L, 600_000L, false), (riwayat.TotalDibayar, riwayat.SisaPinjaman, riwayat.SudahLunas));
 
         vm.BayarCommand.Execute(null); // JumlahBayar kembali ke sisa: 600.000
         Assert.Contains("LUNAS", vm.HasilMessage);
@@ -140,6 +142,8 @@ public class GadaiLelangTests
         var simpan = dao.GetById(g.Id)!;
         Assert.Equal(GadaiStatus.LUNAS, simpan.Status);
         Assert.NotNull(simpan.TglPelunasan);
+        riwayat = Assert.Single(dao.GetRiwayatNasabah(g.IdNasabah));
+        Assert.Equal((1_000_000L, 0L, true), (riwayat.TotalDibayar, riwayat.SisaPinjaman, riwayat.SudahLunas));
         var now = DateTime.UtcNow;
         Assert.Equal(1, sp.GetRequiredService<LaporanBulananService>().Execute(now.Year, now.Month).TotalLunas);
 
@@ -176,6 +180,9 @@ public class GadaiLelangTests
         var lelang = sp.GetRequiredService<LelangDao>().GetByGadai(g.Id).Single();
         Assert.Equal((LelangStatus.TERLAKSANA, 950_000L, 19_000L), (lelang.Status, lelang.HargaLelang, lelang.BiayaAdmin));
         Assert.Equal(LelangStatus.TERLAKSANA, vm.SelectedLelang!.Status);
+        Assert.Equal(lelang.Id, vm.SelectedLelang.NoLelang);
+        var jual = Assert.Single(sp.GetRequiredService<TransaksiDao>().GetAll(), t => t.Jenis == TransaksiJenis.LELANG);
+        Assert.Equal((g.Id, 950_000L), (jual.IdGadai, jual.Jumlah));
 
         vm.LaksanakanCommand.Execute(null);
         Assert.Contains("bukan DIJADWALKAN", vm.HasilMessage);

@@ -133,6 +133,31 @@ public class PinjamanTests
     }
 
     [Fact]
+    public void Payment_TwiceInARow_RecordsTheNextInstalment_AndAnotherLoanHasNoReceipt()
+    {
+        using var sp = TestApp.Create();
+        var (idNasabah, idBarang) = Seed(sp);
+        var p = sp.GetRequiredService<PinjamanService>().BuatPinjaman(
+            idNasabah, idBarang, 1_000_000, 3, PeriodeBunga.BULANAN, MetodeBunga.MENURUN, 4, 0);
+        sp.GetRequiredService<PinjamanDao>().Insert(new PinjamanNonGadai
+        {
+            Id = "PJM2", IdNasabah = idNasabah, IdBarang = idBarang, NomorPinjaman = "PJ-2", JumlahPinjaman = 500_000,
+            BungaPersen = 1, Periode = PeriodeBunga.BULANAN, JangkaWaktu = 2, Status = StatusPinjaman.AKTIF, TglPinjaman = p.TglPinjaman
+        });
+
+        var vm = sp.GetRequiredService<PinjamanBayarViewModel>();
+        vm.LoadPinjaman(p.Id);
+        vm.BayarCommand.Execute(null);
+        vm.BayarCommand.Execute(null);
+        var t = sp.GetRequiredService<PinjamanTransaksiDao>().GetByIdPinjaman(p.Id)[1];
+        Assert.Equal((2, 250_000L, 22_500L, 500_000L), (t.AngsuranKe, t.PokokBayar, t.BungaBayar, t.SisaPokok));
+        Assert.True(vm.CanCetak);
+
+        vm.LoadPinjaman("PJM2");
+        Assert.False(vm.CanCetak);
+    }
+
+    [Fact]
     public void BarangTglKeluar_IsStoredByUpdate_AndReadBackByEveryQuery()
     {
         using var sp = TestApp.Create();

@@ -22,10 +22,11 @@ public class CekLisensiService(LisensiDao lisensiDao, VolumeSerialReader serialR
         }
 
         // A file that exists but does not verify reads as null and counts as expired, never as a
-        // new trial.
+        // new trial. So does a record of another machine (a licence file copied here).
         var lisensi = lisensiDao.Get();
         var now = dt.Now();
-        if (lisensi == null || lisensi.ExpiryDate <= now) return new Expired();
+        if (lisensi == null || lisensi.MachineKey != (serialReader.GetMotherboardSerial() ?? "")
+            || lisensi.ExpiryDate <= now) return new Expired();
         // Whole days left, truncated as App's notice counts them.
         if (lisensi.IsTrial) return new Trial((int)((lisensi.ExpiryDate - now) / 86_400_000L));
         return new Aktif();

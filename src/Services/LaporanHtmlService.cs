@@ -152,10 +152,9 @@ namespace Lanlanex.WPF.Services
             foreach (var g in daftar)
             {
                 no++; totalPinjaman += g.JumlahPinjaman;
-                // Bunga is stored as a fraction and shown as a percent with one decimal, so 0.0125
-                // prints as "1.3%". Loans (pinjaman) instead store BungaPersen already as a
-                // percent.
-                sb.Append($"<tr><td>{no}</td><td>{Esc(g.NomorBon)}</td><td>{Esc(g.NasabahNama)}</td><td>{Esc(g.NasabahTelepon)}</td><td>{Esc(g.BarangNama)}</td><td>{Esc(g.BarangKategori)}</td><td style='text-align:right'>Rp {g.JumlahPinjaman:N0}</td><td style='text-align:right'>{g.Bunga * 100:F1}%</td><td>{g.TglGadaiDisplay}</td><td>{g.TglJatuhTempoDisplay}</td></tr>");
+                // Bunga is stored as a percent per day (as HitungBungaService reads it) and shown
+                // with two decimals like the nota, so 0.1 prints as "0.10%".
+                sb.Append($"<tr><td>{no}</td><td>{Esc(g.NomorBon)}</td><td>{Esc(g.NasabahNama)}</td><td>{Esc(g.NasabahTelepon)}</td><td>{Esc(g.BarangNama)}</td><td>{Esc(g.BarangKategori)}</td><td style='text-align:right'>Rp {g.JumlahPinjaman:N0}</td><td style='text-align:right'>{g.Bunga:F2}%</td><td>{g.TglGadaiDisplay}</td><td>{g.TglJatuhTempoDisplay}</td></tr>");
             }
             // 6 + 1 + 3 = 10 columns, matching the header above.
             sb.Append($"<tr class='total-row'><td colspan='6' style='text-align:right'>TOTAL</td><td style='text-align:right'>Rp {totalPinjaman:N0}</td><td colspan='3'></td></tr>");
@@ -222,7 +221,7 @@ namespace Lanlanex.WPF.Services
                 // less than a day overdue still shows 0. Only from one full day late do negative
                 // values appear.
                 var sisaHari = (int)((g.TglJatuhTempo - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()) / 86400000);
-                sb.Append($"<tr><td>{no}</td><td>{Esc(g.NomorBon)}</td><td>{Esc(g.NasabahNama)}</td><td>{Esc(g.NasabahTelepon)}</td><td>{Esc(g.BarangNama)}</td><td style='text-align:right'>Rp {g.JumlahPinjaman:N0}</td><td style='text-align:right'>{g.Bunga * 100:F1}%</td><td>{g.TglGadaiDisplay}</td><td>{g.TglJatuhTempoDisplay}</td><td style='text-align:right'>{sisaHari}</td></tr>");
+                sb.Append($"<tr><td>{no}</td><td>{Esc(g.NomorBon)}</td><td>{Esc(g.NasabahNama)}</td><td>{Esc(g.NasabahTelepon)}</td><td>{Esc(g.BarangNama)}</td><td style='text-align:right'>Rp {g.JumlahPinjaman:N0}</td><td style='text-align:right'>{g.Bunga:F2}%</td><td>{g.TglGadaiDisplay}</td><td>{g.TglJatuhTempoDisplay}</td><td style='text-align:right'>{sisaHari}</td></tr>");
             }
             // 5 + 1 + 4 = 10 columns.
             sb.Append($"<tr class='total-row'><td colspan='5' style='text-align:right'>TOTAL</td><td style='text-align:right'>Rp {total:N0}</td><td colspan='4'></td></tr>");
@@ -353,7 +352,7 @@ namespace Lanlanex.WPF.Services
                 foreach (var g in gadai)
                 {
                     no++;
-                    sb.Append($"<tr><td>{no}</td><td>{Esc(g.NomorBon)}</td><td>{Esc(g.BarangNama)}</td><td style='text-align:right'>Rp {g.JumlahPinjaman:N0}</td><td style='text-align:right'>{g.Bunga * 100:F1}%</td><td>{Esc(g.StatusDisplay)}</td><td>{g.TglGadaiDisplay}</td><td>{g.TglJatuhTempoDisplay}</td></tr>");
+                    sb.Append($"<tr><td>{no}</td><td>{Esc(g.NomorBon)}</td><td>{Esc(g.BarangNama)}</td><td style='text-align:right'>Rp {g.JumlahPinjaman:N0}</td><td style='text-align:right'>{g.Bunga:F2}%</td><td>{Esc(g.StatusDisplay)}</td><td>{g.TglGadaiDisplay}</td><td>{g.TglJatuhTempoDisplay}</td></tr>");
                 }
                 sb.Append("</table>");
             }

@@ -117,6 +117,8 @@ namespace Lanlanex.WPF.ViewModels
         {
             _loadedId = idPinjaman;
             IdPinjaman = idPinjaman;
+            // A receipt belongs to a payment made on the loan shown, so loading clears it.
+            CanCetak = false;
             var p = _pinjamanDao.GetById(idPinjaman);
             if (p == null) return;
 
@@ -349,6 +351,12 @@ namespace Lanlanex.WPF.ViewModels
                     + $"{System.Environment.NewLine}ℹ️ Sisa pokok: Rp {sisaPokok:N0}"
                     + (sisaPokok <= 0 ? $"{System.Environment.NewLine}✅ Pinjaman lunas" : "");
 
+                // The screen moves on to the next instalment as stored, so a second Bayar does not
+                // repeat this one; the message of this payment stays.
+                var pesan = HasilMessage;
+                LoadPinjaman(_loadedId!);
+                HasilMessage = pesan;
+
                 _notif.ShowSuccess("✅ Pembayaran pinjaman berhasil");
                 // Printing is allowed only after a successful payment.
                 CanCetak = true;
@@ -375,9 +383,10 @@ namespace Lanlanex.WPF.ViewModels
         private void CetakNota()
         {
             if (string.IsNullOrEmpty(_loadedId) || !CanCetak) return;
-            // The receipt uses the view model's current amounts, not values read back from the
-            // stored transaction.
-            _notaBayar.Print(_loadedId, PokokDibayar, AngsuranBunga, Denda, JumlahDibayar, MetodeBayar);
+            // The receipt prints the payment just stored (the latest instalment); the screen already
+            // shows the next one.
+            var t = _transaksiDao.GetByIdPinjaman(_loadedId).Last();
+            _notaBayar.Print(_loadedId, t.PokokBayar, t.BungaBayar, t.Denda, t.JumlahBayar, t.MetodeBayar);
         }
     }
 }

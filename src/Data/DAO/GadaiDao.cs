@@ -232,7 +232,8 @@ public class GadaiDao
                 SELECT g.id, g.idNasabah, g.idBarang, g.nomorBon, g.jumlahPinjaman, g.bunga,
                     g.dendaPerHari, g.jangkaWaktuHari, g.status, g.tglGadai, g.tglJatuhTempo, g.tglPelunasan,
                     b.nama AS barangNama, b.kategori AS barangKategori,
-                    b.hargaPasar AS barangHargaPasar, b.hargaTaksir AS barangHargaTaksir
+                    b.hargaPasar AS barangHargaPasar, b.hargaTaksir AS barangHargaTaksir,
+                    (SELECT COALESCE(SUM(p.jumlahBayar), 0) FROM PembayaranEntity p WHERE p.idGadai = g.id) AS totalDibayar
                 FROM GadaiEntity g
                 JOIN BarangEntity b ON b.id = g.idBarang
                 WHERE g.idNasabah = @idNasabah
@@ -242,8 +243,9 @@ public class GadaiDao
         var list = new List<RiwayatNasabah>();
         while (r.Read())
         {
-            // Payment figures are not computed here. TotalDibayar starts at 0, SisaPinjaman equals
-            // the loan amount and SudahLunas is false for every row, whatever its status.
+            // TotalDibayar sums the pawn's payments (without fines, as PembayaranDao.GetTotalByGadai);
+            // SisaPinjaman is the loan less that, never below 0.
+            var dibayar = r.GetInt64(16);
             list.Add(new RiwayatNasabah
             {
                 Id = r.GetString(0),
@@ -258,9 +260,9 @@ public class GadaiDao
                 BarangKategori = r.GetString(13),
                 BarangHargaPasar = r.GetInt64(14),
                 BarangHargaTaksir = r.GetInt64(15),
-                TotalDibayar = 0,
-                SisaPinjaman = r.GetInt64(4),
-                SudahLunas = false
+                TotalDibayar = dibayar,
+                SisaPinjaman = Math.Max(0, r.GetInt64(4) - dibayar),
+                SudahLunas = r.GetString(8) == nameof(GadaiStatus.LUNAS)
             });
         }
         return list;

@@ -119,6 +119,7 @@ namespace Lanlanex.WPF.Data.DAO
                 result.Add(new LelangWithDetails
                 {
                     Id = reader.GetString(0),
+                    NoLelang = reader.GetString(0),
                     IdGadai = reader.GetString(1),
                     NomorBon = reader.GetString(2),
                     NasabahNama = reader.GetString(3),
