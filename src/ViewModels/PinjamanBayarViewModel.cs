@@ -337,11 +337,9 @@ namespace Lanlanex.WPF.ViewModels
 
                 // The payment that clears the principal closes the loan, so later payments are
                 // refused and its collateral can be picked up.
+                // LoadPinjaman below then shows it as Lunas.
                 if (sisaPokok <= 0)
-                {
                     _pinjamanService.Lunas(_loadedId!);
-                    StatusPinjaman = "✅ Lunas";
-                }
 
                 HasilMessage = $"✅ Pembayaran angsuran #{angsuranBaru} berhasil!"
                     + $"{System.Environment.NewLine}Pokok: Rp {PokokDibayar:N0}"
