@@ -17,7 +17,7 @@ public partial class MainWindow : Window
     /// </summary>
     public static NavigationService NavService { get; private set; } = null!;
     private readonly DashboardViewModel _dashVm;
-    private bool _isMaximized;
+    private bool _isMaximized = true;
 
     public MainWindow()
     {

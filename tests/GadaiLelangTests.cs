@@ -1,4 +1,5 @@
 using Lanlanex.WPF.Data.DAO;
+using Lanlanex.WPF.Helpers;
 using Lanlanex.WPF.Models;
 using Lanlanex.WPF.Models.Enums;
 using Lanlanex.WPF.Services;
@@ -55,6 +56,9 @@ public class GadaiLelangTests
         Assert.Contains(g.NomorBon, vm.HasilMessage);
         Assert.True(vm.CanCetak);
         Assert.Equal((GadaiStatus.AKTIF, 500_000L, 30), (g.Status, g.JumlahPinjaman, g.JangkaWaktuHari));
+        var nota = sp.GetRequiredService<NotaService>().GenerateHtml(NotaHelper.CreateNotaGadai(
+            g.NomorBon, "Budi <b>& Sari</b>", "Cincin Emas", g.JumlahPinjaman, g.Bunga, 0, 0, g.TglGadai, g.TglJatuhTempo));
+        Assert.Contains("Budi &lt;b&gt;&amp; Sari&lt;/b&gt;", nota);
 
         var vm2 = sp.GetRequiredService<GadaiFormViewModel>();
         vm2.SetNasabah(idNasabah, "Budi", "Budi — 1");
@@ -153,6 +157,12 @@ public class GadaiLelangTests
         vm.LoadDetail(g.Id);
         Assert.Equal("⚠️ Gadai ini sudah lunas.", vm.HasilMessage);
         Assert.Equal(2, vm.RiwayatPembayaran.Count);
+
+        // BayarGadaiService adds the interest over the term (30 days x 0.1% = 30.000).
+        var bayar = sp.GetRequiredService<BayarGadaiService>();
+        var h = BuatGadai(sp);
+        Assert.False(bayar.Execute(h.Id, 1_000_000, "TUNAI").IsLunas);
+        Assert.True(bayar.Execute(h.Id, 30_000, "TUNAI").IsLunas);
     }
 
     [Fact]
@@ -167,6 +177,7 @@ public class GadaiLelangTests
         form.Keterangan = "Jatuh tempo lewat";
         form.SimpanCommand.Execute(null);
         Assert.StartsWith("✅", form.HasilMessage);
+        Assert.Equal(GadaiStatus.DILELANG, sp.GetRequiredService<GadaiDao>().GetById(g.Id)!.Status);
         form.SimpanCommand.Execute(null);
         Assert.Equal("❌ Error: Hanya gadai AKTIF yang bisa dilelang", form.HasilMessage);
 

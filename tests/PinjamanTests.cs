@@ -155,6 +155,7 @@ public class PinjamanTests
 
         vm.LoadPinjaman("PJM2");
         Assert.False(vm.CanCetak);
+        Assert.Equal((255_000L, 255_000L), (vm.TotalTagihan, vm.JumlahDibayar));
     }
 
     [Fact]

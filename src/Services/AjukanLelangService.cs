@@ -51,7 +51,7 @@ namespace Lanlanex.WPF.Services
             // The auction row is written before the pledge status changes.
             _lelangDao.Insert(lelang);
 
-            _gadaiDao.UpdateStatus(idGadai, GadaiStatus.LUNAS);
+            _gadaiDao.UpdateStatus(idGadai, GadaiStatus.DILELANG);
 
             return lelang;
         }

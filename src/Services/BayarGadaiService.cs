@@ -22,10 +22,11 @@ public class BayarGadaiService(GadaiDao gadaiDao, PembayaranDao pembayaranDao, T
             throw new InvalidOperationException("Gadai sudah lunas atau dilelang");
 
         long now = dt.Now();
-        // Adds Bunga, the stored rate, not interest computed over the term; a payment of principal
-        // plus that small number marks the pledge paid off.
-        long totalKewajiban = gadai.JumlahPinjaman + (long)gadai.Bunga;
-        bool isLunas = jumlahBayar >= totalKewajiban;
+        // Adds the interest over the term, as HitungBungaService computes it: Bunga percent per day
+        // of the principal times the days, e.g. 1,000,000 at 0.1 for 30 days adds 30,000.
+        long totalKewajiban = gadai.JumlahPinjaman + (long)(gadai.JumlahPinjaman * (gadai.Bunga / 100.0) * gadai.JangkaWaktuHari);
+        // Earlier payments count too, so the payment that completes the total pays the pledge off.
+        bool isLunas = pembayaranDao.GetTotalByGadai(idGadai) + jumlahBayar >= totalKewajiban;
 
         // Hitung denda jika telat
         long denda = 0;

@@ -275,8 +275,8 @@ public class LaporanGadaiPinjamanService(
             long pokokDibayar = trans.Sum(t => t.PokokBayar);
             int kali = trans.Count;
             long tglTerakhir = trans.Count > 0 ? trans.Max(t => t.TglBayar) : 0;
-            // Highest installment number paid, or 0 when there are no payments. It is used both as
-            // the count already paid and as the list index of the next unpaid installment.
+            // Highest installment number paid, or 0 when there are no payments. It is used as the
+            // count already paid.
             int angKe = trans.Count > 0 ? trans.Max(t => t.AngsuranKe) : 0;
             // Read per loan, so rows in this report may differ by the time taken to build earlier
             // rows.
@@ -313,22 +313,16 @@ public class LaporanGadaiPinjamanService(
                 var nolaiToday = DateTime.Now.Date;
                 int totalDiff = 0;
                 int firstHariLewat = 0;
-                // Walks the overdue installments by list position, starting at angKe. This treats
-                // position angKe as the first unpaid installment, which holds when the list is
-                // ordered by installment number starting at 1 and payments were made in order.
-                // Positions past the end of the list are skipped.
+                // Walks the overdue installments themselves, in schedule order, so an unpaid
+                // installment is counted whatever was paid before or after it.
                 for (int i = 0; i < angTung; i++)
                 {
-                    int idx = angKe + i;
-                    if (idx < angsurans.Count)
-                    {
-                        DateTime tglJt = DateTimeOffset.FromUnixTimeMilliseconds(angsurans[idx].TglJatuhTempo).LocalDateTime.Date;
-                        // Counted in whole local calendar days, so the time of day does not
-                        // matter. Dates in the future clamp to 0.
-                        int hari = Math.Max(0, (int)(nolaiToday - tglJt).TotalDays);
-                        if (i == 0) firstHariLewat = hari;
-                        totalDiff += hari;
-                    }
+                    DateTime tglJt = DateTimeOffset.FromUnixTimeMilliseconds(tunggakan[i].TglJatuhTempo).LocalDateTime.Date;
+                    // Counted in whole local calendar days, so the time of day does not matter.
+                    // Dates in the future clamp to 0.
+                    int hari = Math.Max(0, (int)(nolaiToday - tglJt).TotalDays);
+                    if (i == 0) firstHariLewat = hari;
+                    totalDiff += hari;
                 }
                 // The first overdue installment's days are removed from the total, so a single
                 // overdue installment never earns a penalty. Example: installments 10 and 40 days
@@ -553,14 +547,10 @@ public class LaporanGadaiPinjamanService(
                 int firstHariLewat = 0;
                 for (int i = 0; i < angTung; i++)
                 {
-                    int idx = angKe + i;
-                    if (idx < angsurans.Count)
-                    {
-                        DateTime tglJt = DateTimeOffset.FromUnixTimeMilliseconds(angsurans[idx].TglJatuhTempo).LocalDateTime.Date;
-                        int hari = Math.Max(0, (int)(nolaiToday - tglJt).TotalDays);
-                        if (i == 0) firstHariLewat = hari;
-                        totalDiff += hari;
-                    }
+                    DateTime tglJt = DateTimeOffset.FromUnixTimeMilliseconds(tunggakan[i].TglJatuhTempo).LocalDateTime.Date;
+                    int hari = Math.Max(0, (int)(nolaiToday - tglJt).TotalDays);
+                    if (i == 0) firstHariLewat = hari;
+                    totalDiff += hari;
                 }
                 int hariDendaNetto = Math.Max(0, totalDiff - firstHariLewat);
                 long dasarDenda = pinj.Metode == MetodeBunga.MENURUN ? Math.Max(p.SisaPokok, 0) : p.JumlahPinjaman;
@@ -627,9 +617,9 @@ public class LaporanGadaiPinjamanService(
         sb.Append("<tr style='background:#e8eaf6;color:#1a237e;font-weight:bold;'><td style='text-align:left;'>TUNGGAKAN</td><td style='text-align:right;'>Gadai</td><td style='text-align:right;'>Pinjaman</td><td style='text-align:right;'>Total</td></tr>");
         // Pawn overdue principal is the whole remaining obligation, as in the single pawn report.
         sb.Append("<tr class='grand-total'><td style='text-align:right;'>Pokok</td><td style='text-align:right;'>" + Rp(gTotSisa) + "</td><td style='text-align:right;'>" + Rp(pTotTungPokok) + "</td><td style='text-align:right;font-weight:bold;'>" + Rp(gTotSisa + pTotTungPokok) + "</td></tr>");
-        // The pawn figure here is the contract interest amount, while the loan figure is the
-        // interest on overdue installments only.
-        sb.Append("<tr class='grand-total'><td style='text-align:right;'>Bunga</td><td style='text-align:right;'>" + (gTotBunga > 0 ? Rp(gTotBunga) : "0") + "</td><td style='text-align:right;'>" + (pTotTungBunga > 0 ? Rp(pTotTungBunga) : "0") + "</td><td style='text-align:right;font-weight:bold;'>" + (gTotBunga + pTotTungBunga > 0 ? Rp(gTotBunga + pTotTungBunga) : "0") + "</td></tr>");
+        // The pawn figure is 0, as in the single pawn report: its interest is already inside the
+        // remaining obligation. The loan figure is the interest on overdue installments only.
+        sb.Append("<tr class='grand-total'><td style='text-align:right;'>Bunga</td><td style='text-align:right;'>0</td><td style='text-align:right;'>" + (pTotTungBunga > 0 ? Rp(pTotTungBunga) : "0") + "</td><td style='text-align:right;font-weight:bold;'>" + (pTotTungBunga > 0 ? Rp(pTotTungBunga) : "0") + "</td></tr>");
         sb.Append("<tr class='grand-total'><td style='text-align:right;'>Denda</td><td style='text-align:right;'>" + (gTotDenda > 0 ? Rp(gTotDenda) : "0") + "</td><td style='text-align:right;'>" + (pTotDendaPinj > 0 ? Rp(pTotDendaPinj) : "0") + "</td><td style='text-align:right;font-weight:bold;'>" + (gTotDenda + pTotDendaPinj > 0 ? Rp(gTotDenda + pTotDendaPinj) : "0") + "</td></tr>");
         // Overdue total per type: for pawns, remaining obligation plus penalty; for loans, overdue
         // principal, interest and penalty.

@@ -1,7 +1,9 @@
 using System;
+using System.Net;
 using System.Text;
 using Lanlanex.WPF.Data.DAO;
 using Lanlanex.WPF.Models;
+using Lanlanex.WPF.Models.Enums;
 using Lanlanex.WPF.Views;
 
 namespace Lanlanex.WPF.Services
@@ -105,8 +107,8 @@ namespace Lanlanex.WPF.Services
             sb.AppendLine($"<tr><td><span class='lbl'>No. Pinjaman</span><br/><strong>{p.NomorPinjaman}</strong></td>");
             sb.AppendLine($"<td><span class='lbl'>Tanggal Bayar</span><br/>{tanggalBayar:dd MMMM yyyy}</td></tr>");
             // The NIK part is added only when the customer exists and has a NIK.
-            sb.AppendLine($"<tr><td><span class='lbl'>Nasabah</span><br/>{n?.Nama ?? "-"} {(!string.IsNullOrEmpty(n?.Nik) ? "(NIK: " + n.Nik + ")" : "")}</td>");
-            sb.AppendLine($"<td><span class='lbl'>Barang Jaminan</span><br/>{b?.Nama ?? "-"}</td></tr>");
+            sb.AppendLine($"<tr><td><span class='lbl'>Nasabah</span><br/>{WebUtility.HtmlEncode(n?.Nama ?? "-")} {(!string.IsNullOrEmpty(n?.Nik) ? "(NIK: " + WebUtility.HtmlEncode(n.Nik) + ")" : "")}</td>");
+            sb.AppendLine($"<td><span class='lbl'>Barang Jaminan</span><br/>{WebUtility.HtmlEncode(b?.Nama ?? "-")}</td></tr>");
             sb.AppendLine($"<tr><td><span class='lbl'>Tanggal Pinjaman</span><br/>{tanggalPinjaman:dd MMMM yyyy}</td>");
             sb.AppendLine($"<td><span class='lbl'>Metode Bayar</span><br/>{metode}</td></tr>");
             // N0 uses the current culture's thousands separator and no decimals.
@@ -122,13 +124,13 @@ namespace Lanlanex.WPF.Services
             sb.AppendLine($"<tr class='total-row'><td style='padding:8px 10px;color:#007AFF;'>TOTAL DIBAYAR</td><td style='padding:8px 10px;color:#007AFF;font-size:14pt;'><strong>Rp {total:N0}</strong></td></tr>");
             sb.AppendLine("</table>");
 
-            sb.AppendLine("<p style='text-align:center;font-size:11pt;color:#2E7D32;margin-top:16px;'>✅ Status: LUNAS</p>");
+            sb.AppendLine($"<p style='text-align:center;font-size:11pt;color:#2E7D32;margin-top:16px;'>{(p.Status == StatusPinjaman.LUNAS ? "✅ Status: LUNAS" : $"Status: {p.Status}")}</p>");
 
             sb.AppendLine("<div class='footer'>");
             sb.AppendLine("<div class='sign'>");
             sb.AppendLine("<p>Nasabah</p><br/><br/>");
             // With no customer, a blank signature line is printed instead of a name.
-            sb.AppendLine($"<p><u>{(n?.Nama ?? "_____________")}</u></p>");
+            sb.AppendLine($"<p><u>{WebUtility.HtmlEncode(n?.Nama ?? "_____________")}</u></p>");
             sb.AppendLine("</div>");
             sb.AppendLine("<div class='sign'>");
             sb.AppendLine("<p>Petugas</p><br/><br/>");

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Text;
 using Lanlanex.WPF.Models;
 
@@ -28,8 +29,8 @@ namespace Lanlanex.WPF.Services
             sb.Append($"<h1>{jenis}</h1>");
             sb.Append("<table border='1' cellpadding='5'>");
             sb.Append($"<tr><th>No. Bon</th><td>{nota.NomorBon}</td></tr>");
-            sb.Append($"<tr><th>Nasabah</th><td>{nota.NasabahNama}</td></tr>");
-            sb.Append($"<tr><th>Barang</th><td>{nota.BarangNama}</td></tr>");
+            sb.Append($"<tr><th>Nasabah</th><td>{WebUtility.HtmlEncode(nota.NasabahNama)}</td></tr>");
+            sb.Append($"<tr><th>Barang</th><td>{WebUtility.HtmlEncode(nota.BarangNama)}</td></tr>");
             sb.Append($"<tr><th>Pinjaman (Rp)</th><td>Rp {nota.JumlahPinjaman:N0}</td></tr>");
             // Bunga prints as a number with two decimals; no percent sign is added to the value.
             sb.Append($"<tr><th>Bunga (%)</th><td>{nota.Bunga:F2}</td></tr>");
@@ -43,7 +44,7 @@ namespace Lanlanex.WPF.Services
             sb.Append($"<tr><th>Jatuh Tempo</th><td>{(nota.TglJatuhTempo.HasValue ? DateTimeOffset.FromUnixTimeMilliseconds(nota.TglJatuhTempo.Value).LocalDateTime.ToString("dd/MM/yyyy") : "-")}</td></tr>");
             // The Keterangan row appears only when the text is non-empty.
             if (!string.IsNullOrEmpty(nota.Keterangan))
-                sb.Append($"<tr><th>Keterangan</th><td>{nota.Keterangan}</td></tr>");
+                sb.Append($"<tr><th>Keterangan</th><td>{WebUtility.HtmlEncode(nota.Keterangan)}</td></tr>");
             sb.Append("</table>");
             sb.Append("<p>Tanda Tangan: ____________________________<br/>Terima Kasih</p>");
             sb.Append("</body></html>");

@@ -90,7 +90,7 @@ namespace Lanlanex.WPF.Services
                 Pembayaran = pembayaran,
                 Denda = denda,
                 IsLunas = isLunas,
-                SisaKewajiban = sisa - jumlahBayar
+                SisaKewajiban = Math.Max(0, sisa - jumlahBayar)
             };
         }
 

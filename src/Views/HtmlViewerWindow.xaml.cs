@@ -59,7 +59,7 @@ public partial class HtmlViewerWindow : Window
                         if (scale > 5 && scale < 500)
                         {
                             // Apply zoom via CSS zoom
-                            body.style.zoom = (scale / 100).ToString("0.00");
+                            body.style.zoom = (scale / 100).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
                         }
                     }
                 }

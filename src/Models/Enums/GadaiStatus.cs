@@ -7,6 +7,7 @@ namespace Lanlanex.WPF.Models.Enums
     {
         AKTIF,
         LUNAS,
-        DIPERPANJANG
+        DIPERPANJANG,
+        DILELANG
     }
 }

@@ -8,11 +8,11 @@ public static class CurrencyFormatter
 
     public static string Format(long amount)
     {
-        return $"Rp {amount:N0}";
+        return $"Rp {amount.ToString("N0", Indonesia)}";
     }
 
     public static string Format(double amount)
     {
-        return $"Rp {amount:N0}";
+        return $"Rp {amount.ToString("N0", Indonesia)}";
     }
 }
