@@ -12,7 +12,7 @@ public class BayarResult
     public bool IsLunas { get; set; }
 }
 
-public class BayarGadaiService(GadaiDao gadaiDao, PembayaranDao pembayaranDao, TransaksiDao transaksiDao, IdGenerator idGen, DateTimeUtil dt)
+public class BayarGadaiService(GadaiDao gadaiDao, PembayaranDao pembayaranDao, TransaksiDao transaksiDao, IdGenerator idGen, DateTimeUtil dt, HitungBungaService hitungBunga)
 {
     public BayarResult Execute(string idGadai, long jumlahBayar, string metodeBayar)
     {
@@ -22,9 +22,8 @@ public class BayarGadaiService(GadaiDao gadaiDao, PembayaranDao pembayaranDao, T
             throw new InvalidOperationException("Gadai sudah lunas atau dilelang");
 
         long now = dt.Now();
-        // Adds the interest over the term, as HitungBungaService computes it: Bunga percent per day
-        // of the principal times the days, e.g. 1,000,000 at 0.1 for 30 days adds 30,000.
-        long totalKewajiban = gadai.JumlahPinjaman + (long)(gadai.JumlahPinjaman * (gadai.Bunga / 100.0) * gadai.JangkaWaktuHari);
+        // Principal plus the interest over the term, e.g. 1,000,000 at 0.1 for 30 days adds 30,000.
+        long totalKewajiban = hitungBunga.Hitung(gadai.JumlahPinjaman, gadai.JangkaWaktuHari, gadai.Bunga).TotalKewajiban;
         // Earlier payments count too, so the payment that completes the total pays the pledge off.
         bool isLunas = pembayaranDao.GetTotalByGadai(idGadai) + jumlahBayar >= totalKewajiban;
 
