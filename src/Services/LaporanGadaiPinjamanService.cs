@@ -310,7 +310,7 @@ public class LaporanGadaiPinjamanService(
             // record cannot be loaded, and when nothing is overdue.
             if (pinj is not null && angTung > 0 && pinj.Periode != PeriodePembayaran.HARIAN)
             {
-                var nolaiToday = DateTime.Now.Date;
+                var hariIni = DateTime.Now.Date;
                 int totalDiff = 0;
                 int firstHariLewat = 0;
                 // Walks the overdue installments themselves, in schedule order, so an unpaid
@@ -320,7 +320,7 @@ public class LaporanGadaiPinjamanService(
                     DateTime tglJt = DateTimeOffset.FromUnixTimeMilliseconds(tunggakan[i].TglJatuhTempo).LocalDateTime.Date;
                     // Counted in whole local calendar days, so the time of day does not matter.
                     // Dates in the future clamp to 0.
-                    int hari = Math.Max(0, (int)(nolaiToday - tglJt).TotalDays);
+                    int hari = Math.Max(0, (int)(hariIni - tglJt).TotalDays);
                     if (i == 0) firstHariLewat = hari;
                     totalDiff += hari;
                 }
@@ -542,13 +542,13 @@ public class LaporanGadaiPinjamanService(
             long dendaTung = 0;
             if (pinj is not null && angTung > 0 && pinj.Periode != PeriodePembayaran.HARIAN)
             {
-                var nolaiToday = DateTime.Now.Date;
+                var hariIni = DateTime.Now.Date;
                 int totalDiff = 0;
                 int firstHariLewat = 0;
                 for (int i = 0; i < angTung; i++)
                 {
                     DateTime tglJt = DateTimeOffset.FromUnixTimeMilliseconds(tunggakan[i].TglJatuhTempo).LocalDateTime.Date;
-                    int hari = Math.Max(0, (int)(nolaiToday - tglJt).TotalDays);
+                    int hari = Math.Max(0, (int)(hariIni - tglJt).TotalDays);
                     if (i == 0) firstHariLewat = hari;
                     totalDiff += hari;
                 }

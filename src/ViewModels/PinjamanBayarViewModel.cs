@@ -158,8 +158,8 @@ namespace Lanlanex.WPF.ViewModels
                 int idx = (int)AngsuranKe - 1;
                 if (idx >= jadwal.Count)
                     idx = jadwal.Count - 1;
-                AngsuranPokok = jadwal[idx].Item2;
-                AngsuranBunga = jadwal[idx].Item3;
+                AngsuranPokok = jadwal[idx].Pokok;
+                AngsuranBunga = jadwal[idx].Bunga;
                 AngsuranLabel = $"Angsuran ke-{AngsuranKe} dari {jadwal.Count}";
 
                 // Hitung sisa pokok sebelum

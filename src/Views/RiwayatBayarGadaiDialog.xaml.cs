@@ -15,8 +15,8 @@ public partial class RiwayatBayarGadaiDialog : Window
     public RiwayatBayarGadaiDialog(string idGadai)
     {
         InitializeComponent();
-        var pegDao = App.Services.GetRequiredService<PembayaranDao>();
-        var pembayaran = pegDao.GetByGadai(idGadai);
+        var pembayaranDao = App.Services.GetRequiredService<PembayaranDao>();
+        var pembayaran = pembayaranDao.GetByGadai(idGadai);
 
         // TglBayar holds Unix milliseconds and is shown in local time. A null or empty method
         // shows as "-". OnCetakClick reads these property names, so renaming one here breaks the
