@@ -16,7 +16,7 @@ public class BayarGadaiService(GadaiDao gadaiDao, PembayaranDao pembayaranDao, T
 {
     public BayarResult Execute(string idGadai, long jumlahBayar, string metodeBayar)
     {
-        var gadai = gadaiDao.GetById(idGadai)!;
+        var gadai = gadaiDao.GetById(idGadai);
         if (gadai == null) throw new InvalidOperationException("Gadai tidak ditemukan");
         if (gadai.Status != GadaiStatus.AKTIF && gadai.Status != GadaiStatus.DIPERPANJANG)
             throw new InvalidOperationException("Gadai sudah lunas atau dilelang");

@@ -49,7 +49,7 @@ public class BuatGadaiService(GadaiDao gadaiDao, BarangDao barangDao, TransaksiD
             DendaPerHari = dendaPerHari,
             Status = GadaiStatus.AKTIF,
             TglGadai = now,
-            TglJatuhTempo = now + (long)(jangkaWaktuHari * 24 * 60 * 60 * 1000L)
+            TglJatuhTempo = now + jangkaWaktuHari * 24 * 60 * 60 * 1000L
         };
         gadaiDao.Insert(gadai);
 

@@ -122,7 +122,7 @@ public class PengambilanJaminanService
         sb.AppendLine("<h2>📦 NOTA PENGAMBILAN JAMINAN</h2>");
         sb.AppendLine("<table class='info'>");
         var tglPinjaman = DateTimeOffset.FromUnixTimeMilliseconds(p.TglPinjaman).LocalDateTime;
-        var tglLunas = p.TglLunas.HasValue ? (DateTimeOffset?)DateTimeOffset.FromUnixTimeMilliseconds(p.TglLunas.Value).LocalDateTime : null;
+        var tglLunas = p.TglLunas.HasValue ? (DateTime?)DateTimeOffset.FromUnixTimeMilliseconds(p.TglLunas.Value).LocalDateTime : null;
         // This is the current time, not the stored TglKeluar, so it matches the moment Ambil
         // stamped only to within the same call.
         var tglAmbil = DateTimeOffset.Now.LocalDateTime;

@@ -17,7 +17,7 @@ namespace Lanlanex.WPF.Theme
         /// </summary>
         private void OnTextBoxEnterKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key != Key.Enter && e.Key != Key.Enter)
+            if (e.Key != Key.Enter)
                 return;
 
             // Jangan Enter kalau multiline TextBox (karena Enter butuh newline)

@@ -70,7 +70,7 @@ public partial class RiwayatAngsuranDialog : Window
         if (AngsuranGrid.ItemsSource == null) return;
 
         var html = new System.Text.StringBuilder();
-        html.Append($"<h2 style='text-align:center;'>RIWAYAT ANGSURAN</h2>");
+        html.Append("<h2 style='text-align:center;'>RIWAYAT ANGSURAN</h2>");
         html.Append($"<p style='text-align:center;'>No: {_nomorPinjaman}</p>");
         html.Append("<table style='width:100%;border-collapse:collapse;margin-top:16px;'>");
         html.Append("<tr style='background:#007AFF;color:white;'><th style='padding:8px;text-align:left;'>#</th><th style='padding:8px;text-align:left;'>Tanggal</th><th style='padding:8px;text-align:right;'>Pokok</th><th style='padding:8px;text-align:right;'>Bunga</th><th style='padding:8px;text-align:right;'>Denda</th><th style='padding:8px;text-align:right;'>Total</th><th style='padding:8px;text-align:right;'>Sisa</th><th style='padding:8px;text-align:left;'>Metode</th></tr>");
