@@ -109,9 +109,8 @@ public class PinjamanPrintService
         sb.AppendLine("<table class='info'>");
         var tglPinjaman = DateTimeOffset.FromUnixTimeMilliseconds(p.TglPinjaman).LocalDateTime;
         var jatuhTempo = DateTimeOffset.FromUnixTimeMilliseconds(p.TglJatuhTempo).LocalDateTime;
-        // The status is matched by its enum name. Values other than AKTIF and LUNAS print their
-        // raw name.
-        var statusText = p.Status.ToString() == "AKTIF" ? "🟢 Aktif" : p.Status.ToString() == "LUNAS" ? "✅ Lunas" : p.Status.ToString();
+        // Values other than AKTIF and LUNAS print their raw enum name.
+        var statusText = p.Status == StatusPinjaman.AKTIF ? "🟢 Aktif" : p.Status == StatusPinjaman.LUNAS ? "✅ Lunas" : p.Status.ToString();
         sb.AppendLine("<tr>");
         sb.AppendLine($"<td><span class='lbl'>No. Pinjaman</span><br/><strong>{WebUtility.HtmlEncode(p.NomorPinjaman)}</strong></td>");
         // Any period other than HARIAN or MINGGUAN is labelled "bulan".

@@ -27,7 +27,7 @@ public partial class SettingsView : Page
             vm.Load();
             // Set after Load so the switch follows the active theme, even if Load assigns it
             // another value.
-            vm.IsDarkMode = Helpers.ThemeManager.CurrentTheme == "Dark";
+            vm.IsDarkMode = ThemeManager.CurrentTheme == ThemeManager.DarkTheme;
         }
     }
 }

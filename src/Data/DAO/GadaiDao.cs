@@ -164,17 +164,7 @@ public class GadaiDao
     {
         using var conn = _context.CreateConnection();
         using var cmd = conn.CreateCommand();
-        cmd.CommandText = "SELECT " +
-            @"
-            g.id, g.idNasabah, g.idBarang, g.nomorBon, g.jumlahPinjaman, g.bunga,
-            g.dendaPerHari, g.jangkaWaktuHari, g.biayaAdmin, g.biayaProvisi, g.status, g.tglGadai, g.tglJatuhTempo, g.tglPelunasan,
-            n.nama AS nasabahNama, n.noTelepon AS nasabahTelepon,
-            b.nama AS barangNama, b.kategori AS barangKategori, b.hargaTaksir AS barangHargaTaksir " +
-            @"
-            FROM GadaiEntity g
-            JOIN NasabahEntity n ON n.id = g.idNasabah
-            JOIN BarangEntity b ON b.id = g.idBarang" +
-            " WHERE g.status IN ('AKTIF', 'DIPERPANJANG') ORDER BY g.tglJatuhTempo ASC";
+        cmd.CommandText = "SELECT " + JoinColumns + JoinFrom + " WHERE g.status IN ('AKTIF', 'DIPERPANJANG') ORDER BY g.tglJatuhTempo ASC";
         return ReadDetailsList(cmd);
     }
 
@@ -182,17 +172,7 @@ public class GadaiDao
     {
         using var conn = _context.CreateConnection();
         using var cmd = conn.CreateCommand();
-        cmd.CommandText = "SELECT " +
-            @"
-            g.id, g.idNasabah, g.idBarang, g.nomorBon, g.jumlahPinjaman, g.bunga,
-            g.dendaPerHari, g.jangkaWaktuHari, g.biayaAdmin, g.biayaProvisi, g.status, g.tglGadai, g.tglJatuhTempo, g.tglPelunasan,
-            n.nama AS nasabahNama, n.noTelepon AS nasabahTelepon,
-            b.nama AS barangNama, b.kategori AS barangKategori, b.hargaTaksir AS barangHargaTaksir " +
-            @"
-            FROM GadaiEntity g
-            JOIN NasabahEntity n ON n.id = g.idNasabah
-            JOIN BarangEntity b ON b.id = g.idBarang" +
-            " ORDER BY g.tglGadai DESC";
+        cmd.CommandText = "SELECT " + JoinColumns + JoinFrom + " ORDER BY g.tglGadai DESC";
         return ReadDetailsList(cmd);
     }
 
@@ -204,17 +184,7 @@ public class GadaiDao
     {
         using var conn = _context.CreateConnection();
         using var cmd = conn.CreateCommand();
-        cmd.CommandText = "SELECT " +
-            @"
-            g.id, g.idNasabah, g.idBarang, g.nomorBon, g.jumlahPinjaman, g.bunga,
-            g.dendaPerHari, g.jangkaWaktuHari, g.biayaAdmin, g.biayaProvisi, g.status, g.tglGadai, g.tglJatuhTempo, g.tglPelunasan,
-            n.nama AS nasabahNama, n.noTelepon AS nasabahTelepon,
-            b.nama AS barangNama, b.kategori AS barangKategori, b.hargaTaksir AS barangHargaTaksir " +
-            @"
-            FROM GadaiEntity g
-            JOIN NasabahEntity n ON n.id = g.idNasabah
-            JOIN BarangEntity b ON b.id = g.idBarang" +
-            " WHERE g.status='AKTIF' AND g.tglJatuhTempo < @batasAtas ORDER BY g.tglJatuhTempo ASC";
+        cmd.CommandText = "SELECT " + JoinColumns + JoinFrom + " WHERE g.status='AKTIF' AND g.tglJatuhTempo < @batasAtas ORDER BY g.tglJatuhTempo ASC";
         cmd.Parameters.AddWithValue("@batasAtas", batasAtas);
         return ReadDetailsList(cmd);
     }
