@@ -24,7 +24,7 @@ public class BuatGadaiService(GadaiDao gadaiDao, BarangDao barangDao, TransaksiD
         var barang = barangDao.GetById(idBarang);
         if (barang == null) throw new InvalidOperationException("Barang tidak ditemukan");
 
-        // One item may back only one pledge with status AKTIF at a time.
+        // One item may back only one open pledge (AKTIF or DIPERPANJANG) at a time.
         var gadaiAktif = gadaiDao.GetAktif();
         if (gadaiAktif.Any(g => g.IdBarang == idBarang))
             throw new InvalidOperationException("Barang sedang dalam gadai AKTIF");

@@ -154,9 +154,7 @@ public class PinjamanPrintService
         sb.AppendLine("<h2>📊 DAFTAR ANGSURAN</h2>");
         sb.AppendLine("<table class='angsuran'>");
         sb.AppendLine("<tr><th>#</th><th>Pokok (Rp)</th><th>Bunga (Rp)</th><th class='text-right'>Total (Rp)</th><th class='text-right'>Sisa Pokok (Rp)</th></tr>");
-        // The totals are summed from the printed rows, so they match the table exactly. They can
-        // differ from JumlahPinjaman if the schedule's rounding leaves a remainder. Example: two
-        // rows with principal 333,333 and 666,667 give a total principal of 1,000,000. An empty
+        // The totals are summed from the printed rows, so they match the table exactly. An empty
         // schedule prints a zero totals row.
         long totalPokok = 0, totalBunga = 0, totalBayar = 0;
         foreach (var (ke, pokok, bunga, total, sisaPokok) in angsuran)

@@ -100,7 +100,7 @@ namespace Lanlanex.WPF.Services
         /// </summary>
         public long HitungDenda(Gadai gadai, long now)
         {
-            // Being due exactly at the due time, or earlier, costs nothing.
+            // Paying exactly at the due time, or earlier, costs nothing.
             if (now <= gadai.TglJatuhTempo) return 0;
             // Integer division drops partial days; Math.Max then charges any lateness under a day
             // as one full day.

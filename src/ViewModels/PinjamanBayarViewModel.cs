@@ -11,14 +11,9 @@ using Lanlanex.WPF.Services;
 namespace Lanlanex.WPF.ViewModels
 {
     /// <summary>
-    /// PinjamanBayarViewModel
-    ///
-    /// ATURAN:
-    /// 1. Pakai pinjamanService.HitungAngsuran() dari PinjamanService
-    /// 2. Hitung denda dari DendaPerHari per angsuran
-    /// 3. Transaksi pembayaran selalu berstatus LUNAS
-    /// 4. Halaman terpisah — tidak pakai Gadai/Nasabah
-    ///    Data ditarik langsung dari nomor pinjaman non-gadai
+    /// Pembayaran angsuran pinjaman non-gadai, di halaman terpisah tanpa Gadai/Nasabah: data
+    /// ditarik langsung dari nomor pinjaman. Angsuran dari PinjamanService.HitungAngsuran(),
+    /// denda dari DendaPerHari per angsuran, dan transaksi pembayaran selalu berstatus LUNAS.
     /// </summary>
     public partial class PinjamanBayarViewModel : ObservableObject
     {

@@ -72,7 +72,7 @@ public partial class HtmlViewerWindow : Window
     }
 
     /// <summary>
-    /// Inject CSS untuk centerer document dan set background A4 putih.
+    /// Inject CSS untuk menengahkan dokumen dan set background A4 putih.
     /// </summary>
     private static string WrapInA4Paper(string html)
     {

@@ -42,7 +42,7 @@ namespace Lanlanex.WPF.Views
 
         private void OnCloseClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            DialogResult = false;      // ✅ close dengan result false, bukan Close()
+            DialogResult = false;      // close dengan result false, bukan Close()
         }
 
         private void OnDrag(object sender, System.Windows.Input.MouseButtonEventArgs e)
